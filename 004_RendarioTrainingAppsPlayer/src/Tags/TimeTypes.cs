@@ -1,0 +1,11 @@
+namespace Rendario.TrainingApps.Player.Tags
+{
+	/// <summary>
+	/// Summary description for TimeTypes.
+	/// </summary>
+	public enum TimeTypes
+	{
+		SingleTime,
+		AllTime
+	}
+}
