@@ -64,7 +64,7 @@ namespace Rendario.TrainingApps.Common
                     s = "";
                     win = false;
                     break;
-                case Target.PocketPC:
+                case Target.Pocket:
                     win = false;
                     break;
             }

@@ -4,9 +4,6 @@ using System.Drawing;
 using System.Resources;
 using System.Windows.Forms;
 using Rendario.Controls;
-using Rendario.Examples;
-using Rendario.Exercises;
-using Rendario.Ply;
 using Rendario.Utility;
 
 namespace Rendario.TrainingApps.Common

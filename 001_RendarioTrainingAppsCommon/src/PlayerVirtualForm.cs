@@ -1054,10 +1054,10 @@ namespace Rendario.TrainingApps.Common
 		{
 			switch(e.Command)
 			{
-				case UICommands.ShowGamer:
+				case UICommands.BoardRedraw:
 					board.Position	= (Rules) e.Data;
 					break;
-				case UICommands.MakeMove:
+				case UICommands.AnimateMove:
 					Move m			= (Move) e.Data;
 					board.AnimateMove(m);
 					break;
@@ -1077,7 +1077,7 @@ namespace Rendario.TrainingApps.Common
 					notation.Refresh();
 					DelayAndContinue(1000);
 					break;
-				case UICommands.MarkersOff:
+				case UICommands.HidePrompts:
 					board.Markers	= null;
 					break;
 				case UICommands.ShowPrompt:
@@ -1088,11 +1088,11 @@ namespace Rendario.TrainingApps.Common
 						if (pi.data != null)
 							switch (pi.kind)
 							{
-								case Tags.PromptItemKinds.Bonus:		// arrow
+								case Tags.PromptItemKinds.Blink:		// arrow
 									board.BlinkCell ((byte) pi.data);
 									haveArrows = true;
 									break;
-								case Tags.PromptItemKinds.Green:		// markers
+								case Tags.PromptItemKinds.Markers:		// markers
 								{
 									string markerString		= (string) pi.data;
 									Marker[] markers		= Marker.ParseString(markerString);
@@ -1124,7 +1124,7 @@ namespace Rendario.TrainingApps.Common
 					// is only needed when no cell blinks; doing both would continue twice.
 					if (!haveArrows) DelayAndContinue(100);
 					break;
-				case UICommands.ShowAnswer:
+				case UICommands.ShowRightAnswer:
 					MessageBox.Show("Right answer : " + (string) e.Data,"Answer");
 					DelayAndContinue(100);
 					break;
@@ -1213,7 +1213,7 @@ namespace Rendario.TrainingApps.Common
 				{	// if previous node is not available
 					if ((taskManager.TaskMode == TaskMode.Theory && contentManager.ActiveCourse.TheoryData[taskManager.ActiveExercise-1].TreeNode.ForeColor == NavigatorVirtualForm.color_NonAvailable) 
 						||
-						((taskManager.TaskMode == TaskMode.Exercise || taskManager.TaskMode == TaskMode.Test) && contentManager.ActiveCourse.PracticeData[taskManager.ActiveExercise-1].TreeNode.ForeColor == NavigatorVirtualForm.color_NonAvailable))
+						((taskManager.TaskMode == TaskMode.Practice || taskManager.TaskMode == TaskMode.Test) && contentManager.ActiveCourse.PracticeData[taskManager.ActiveExercise-1].TreeNode.ForeColor == NavigatorVirtualForm.color_NonAvailable))
 					{	// show message and ignore
 						MessageBox.Show("Sorry, this " + (taskManager.TaskMode == TaskMode.Theory ? "example" : "exercise") + " is not available in demo version.");
 						return;
@@ -1226,7 +1226,7 @@ namespace Rendario.TrainingApps.Common
 				{	// if next node is not available
 					if ((taskManager.TaskMode == TaskMode.Theory && contentManager.ActiveCourse.TheoryData[taskManager.ActiveExercise+1].TreeNode.ForeColor == NavigatorVirtualForm.color_NonAvailable) 
 						||
-						((taskManager.TaskMode == TaskMode.Exercise || taskManager.TaskMode == TaskMode.Test ) && contentManager.ActiveCourse.PracticeData[taskManager.ActiveExercise+1].TreeNode.ForeColor == NavigatorVirtualForm.color_NonAvailable))
+						((taskManager.TaskMode == TaskMode.Practice || taskManager.TaskMode == TaskMode.Test ) && contentManager.ActiveCourse.PracticeData[taskManager.ActiveExercise+1].TreeNode.ForeColor == NavigatorVirtualForm.color_NonAvailable))
 					{	// show message and ignore
 						MessageBox.Show("Sorry, this " + (taskManager.TaskMode == TaskMode.Theory ? "example" : "exercise") + " is not available in demo version.");
 						return;

@@ -25,7 +25,8 @@ namespace Rendario.Controls
 		Solid2,
 		Solid4,
 		Solid6,
-		Solid8
+		Solid8,
+		Arrow
 	}
 
 	/// <summary>
@@ -42,7 +43,8 @@ namespace Rendario.Controls
 		Red,
 		Green,
 		Yellow,
-		Blue
+		Blue,
+		Blink
 	}
 
 	public delegate void MoveMadeEventHandler(object sender, MoveMadeEventArgs e);

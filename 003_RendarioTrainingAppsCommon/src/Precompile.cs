@@ -8,6 +8,6 @@ namespace Rendario.TrainingApps.Common {
     }
 
     public enum Target {
-        Pocket, Emu, Desktop
+        Pocket, Emu, Desktop, CE, Juniper
     }
 }
