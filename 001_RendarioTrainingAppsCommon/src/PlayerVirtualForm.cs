@@ -1088,11 +1088,11 @@ namespace Rendario.TrainingApps.Common
 						if (pi.data != null)
 							switch (pi.kind)
 							{
-								case Tags.PromptItemKinds.Blink:		// arrow
+								case Player.Tags.PromptItemKinds.Blink:		// arrow
 									board.BlinkCell ((byte) pi.data);
 									haveArrows = true;
 									break;
-								case Tags.PromptItemKinds.Markers:		// markers
+								case Player.Tags.PromptItemKinds.Markers:		// markers
 								{
 									string markerString		= (string) pi.data;
 									Marker[] markers		= Marker.ParseString(markerString);

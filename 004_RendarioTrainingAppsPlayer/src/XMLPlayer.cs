@@ -537,7 +537,7 @@ namespace Rendario.TrainingApps.Player
 			// Удаляем все ненужные нам элементы из строки
 			xmlDoc = xmlDoc.TrimStart("\n\t".ToCharArray()).TrimEnd("\n\t".ToCharArray());
 			// Открываем поток для работы с ответом
-			System.IO.MemoryStream responseStream = new System.IO.MemoryStream(System.Text.Encoding.ASCII.GetBytes(xmlDoc));
+			System.IO.MemoryStream responseStream = new System.IO.MemoryStream(System.Text.Encoding.UTF8.GetBytes(xmlDoc));
 			// Сам XML-документ
 			System.Xml.XmlDocument doc = new System.Xml.XmlDocument();
 			// With no resolver, the document cannot load any external DTD or entity.

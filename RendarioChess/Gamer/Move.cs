@@ -33,7 +33,31 @@ namespace Rendario.Chess.Gamer
 		/// </summary>
 		public string AsString
 		{
-			get { throw new NotImplementedException(); }
+			get
+			{
+				if (Piece == 0)
+					return NullMoveSymbol;
+				int kind = Piece & 0x0f;
+				if (kind == 6 && NewPos - OldPos == 2)
+					return "0-0";
+				if (kind == 6 && OldPos - NewPos == 2)
+					return "0-0-0";
+				string s = kind == 1 ? "" : Letter(kind);
+				s += SquareName(OldPos) + (Captured != 0 ? "x" : "-") + SquareName(NewPos);
+				if (FPromotion)
+					s += Letter(EPiece & 0x0f);
+				return s;
+			}
+		}
+
+		private static string Letter(int kind)
+		{
+			return FigureSymbols[(kind - 1) * 2].ToString();
+		}
+
+		private static string SquareName(int square)
+		{
+			return ((char) ('a' + (square & 7))).ToString() + (char) ('1' + (square >> 3));
 		}
 	}
 }

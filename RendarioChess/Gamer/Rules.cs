@@ -8,28 +8,50 @@ namespace Rendario.Chess.Gamer
 	/// </summary>
 	public class Rules
 	{
+		private const string StartFEN = "rnbqkbnr/pppppppp/8/8/8/8/PPPPPPPP/RNBQKBNR w KQkq - 0 1";
+		private const string PieceLetters = "PNBRQK";
+
+		private byte[] squares = new byte[64];
+		private byte player;
+		// Castling rights as the letters of a FEN castling field: "KQkq", "" for none.
+		private string castling = "";
+		// The square a pawn passed over on the last move, -1 for none.
+		private int epSquare = -1;
+		private int moveNumber = 1;
+
 		/// <summary>The standard start position.</summary>
 		public Rules()
 		{
+			SetFEN(StartFEN);
 		}
 
 		/// <summary>A copy of the position other shows.</summary>
 		public Rules(Rules other)
 		{
+			CopyFrom(other);
 		}
 
 		/// <summary>The piece on a square, 0 when empty.</summary>
 		public byte this[int square]
 		{
-			get { throw new NotImplementedException(); }
-			set { throw new NotImplementedException(); }
+			get { return squares[square]; }
+			set { squares[square] = value; }
 		}
 
 		/// <summary>0 when white is to move, 1 for black.</summary>
 		public byte Player
 		{
-			get { throw new NotImplementedException(); }
-			set { throw new NotImplementedException(); }
+			get { return player; }
+			set { player = value; }
+		}
+
+		internal void CopyFrom(Rules other)
+		{
+			squares = (byte[]) other.squares.Clone();
+			player = other.player;
+			castling = other.castling;
+			epSquare = other.epSquare;
+			moveNumber = other.moveNumber;
 		}
 
 		/// <summary>
@@ -38,7 +60,42 @@ namespace Rendario.Chess.Gamer
 		/// </summary>
 		public void SetFEN(string fen)
 		{
-			throw new NotImplementedException();
+			string[] fields = fen.Trim().Split(' ');
+			string[] ranks = fields[0].Split('/');
+			if (ranks.Length != 8)
+				throw new FormatException("FEN placement needs 8 ranks: " + fen);
+			byte[] board = new byte[64];
+			for (int r = 0; r < 8; r++)
+			{
+				// The FEN lists rank 8 first.
+				int file = 0;
+				foreach (char c in ranks[r])
+				{
+					if (c >= '1' && c <= '8')
+						file += c - '0';
+					else
+					{
+						int k = PieceLetters.IndexOf(Char.ToUpper(c));
+						if (k < 0 || file > 7)
+							throw new FormatException("Bad FEN placement: " + fen);
+						board[(7 - r) * 8 + file] = (byte) (k + 1 + (Char.IsLower(c) ? 0x10 : 0));
+						file++;
+					}
+				}
+				if (file != 8)
+					throw new FormatException("Bad FEN rank: " + ranks[r]);
+			}
+			squares = board;
+			player = (byte) (fields.Length > 1 && fields[1] == "b" ? 1 : 0);
+			castling = fields.Length > 2 && fields[2] != "-" ? fields[2] : "";
+			epSquare = fields.Length > 3 && fields[3].Length == 2 ? SquareOf(fields[3]) : -1;
+			moveNumber = fields.Length > 5 ? Int32.Parse(fields[5]) : 1;
+		}
+
+		/// <summary>The square of a name such as "e4".</summary>
+		internal static int SquareOf(string name)
+		{
+			return (name[1] - '1') * 8 + (name[0] - 'a');
 		}
 
 		/// <summary>
@@ -47,13 +104,69 @@ namespace Rendario.Chess.Gamer
 		/// </summary>
 		public Move CreateMove(byte from, byte to, byte promotion)
 		{
-			throw new NotImplementedException();
+			Move move = new Move(from, to);
+			move.Piece = squares[from];
+			move.Captured = squares[to];
+			if ((move.Piece & 0x0f) == 1 && to == epSquare && move.Captured == 0)
+				move.Captured = (byte) (move.Piece ^ 0x10);
+			if (promotion != 0)
+			{
+				move.FPromotion = true;
+				// The colour is the mover's, whatever colour bit the caller gave.
+				move.EPiece = (byte) ((promotion & 0x0f) | (move.Piece & 0x10));
+			}
+			return move;
 		}
 
 		/// <summary>Makes the move: castling moves the rook, en passant takes the pawn.</summary>
 		public void MakeMove(Move move)
 		{
-			throw new NotImplementedException();
+			int from = move.OldPos;
+			int to = move.NewPos;
+			int piece = move.Piece & 0x0f;
+			epSquare = -1;
+			if (piece != 0)
+			{
+				if (piece == 1 && (to & 7) != (from & 7) && squares[to] == 0)
+					// En passant: the pawn taken stands beside the one that moves.
+					squares[(from & ~7) | (to & 7)] = 0;
+				if (piece == 6 && to - from == 2)
+					MoveRook(from + 3, from + 1);
+				else if (piece == 6 && from - to == 2)
+					MoveRook(from - 4, from - 1);
+				if (piece == 1 && (to - from == 16 || from - to == 16))
+					epSquare = (from + to) / 2;
+				squares[to] = move.FPromotion ? move.EPiece : squares[from];
+				squares[from] = 0;
+				DropCastling(from);
+				DropCastling(to);
+			}
+			if (player == 1)
+				moveNumber++;
+			player = (byte) (1 - player);
+		}
+
+		private void MoveRook(int from, int to)
+		{
+			squares[to] = squares[from];
+			squares[from] = 0;
+		}
+
+		/// <summary>A move from or to a king's or rook's home square ends those rights.</summary>
+		private void DropCastling(int square)
+		{
+			string lost = "";
+			switch (square)
+			{
+				case 0: lost = "Q"; break;
+				case 4: lost = "KQ"; break;
+				case 7: lost = "K"; break;
+				case 56: lost = "q"; break;
+				case 60: lost = "kq"; break;
+				case 63: lost = "k"; break;
+			}
+			foreach (char c in lost)
+				castling = castling.Replace(c.ToString(), "");
 		}
 	}
 }
