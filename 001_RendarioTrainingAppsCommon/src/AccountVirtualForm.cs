@@ -91,6 +91,7 @@ namespace Rendario.TrainingApps.Common
 			// параметры
 			userBox.Location = new Point(4, 2);
 			userBox.Size = new Size(124, 20);
+			userBox.DropDownStyle = ComboBoxStyle.DropDownList;
 
 			okButton.Location = new Point(userBox.Right + 1, 2);
 			okButton.Size = new Size(38, 20);

@@ -189,6 +189,9 @@ namespace Rendario.TrainingApps.Common
 			
             accountForm.SplashImage = splashBitmap;
             playerForm.Options = options;
+            // Without the window header the window has no frame: the player then lays itself out
+            // on the whole screen.
+            FormBorderStyle = options.PlayerOptions.ShowWindowHeader ? FormBorderStyle.Sizable : FormBorderStyle.None;
 
 			// Switches content to the active language before any screen is shown.
 			localeManager.ForceLanguageChanged();
@@ -476,6 +479,7 @@ namespace Rendario.TrainingApps.Common
                     // The replaced player options are passed on to the player.
                     options.PlayerOptions = form.Options;
                     playerForm.Options = options;
+                    FormBorderStyle = options.PlayerOptions.ShowWindowHeader ? FormBorderStyle.Sizable : FormBorderStyle.None;
                 }
                 previousForm.Show ();
                 miFileOptions.Enabled = true;

@@ -6,8 +6,8 @@ using Rendario.Chess.Gamer;
 namespace Rendario.Controls
 {
 	/// <summary>
-	/// The playing board: shows a position with markers, lets the user make a move of the side to
-	/// move, animates moves and blinks cells.
+	/// The playing board: shows a position with markers, lets the user make a legal move of the
+	/// side to move, animates moves and blinks cells.
 	/// </summary>
 	public class Board : SimpleBoard
 	{
@@ -209,6 +209,12 @@ namespace Rendario.Controls
 			if ((piece == 0x01 && to >= 56) || (piece == 0x11 && to < 8))
 				promotion = (byte) ((piece & 0x10) | 0x05);
 			Move move = position.CreateMove(from, (byte) to, promotion);
+			// An illegal move is dropped unreported, only the selection clears.
+			if (!position.IsLegal(move))
+			{
+				Redraw();
+				return;
+			}
 			MakeMove(move);
 			if (MoveMade != null)
 				MoveMade(this, new MoveMadeEventArgs(move));

@@ -118,6 +118,119 @@ namespace Rendario.Chess.Gamer
 			return move;
 		}
 
+		/// <summary>
+		/// Whether the move is legal here for the side to move: the piece's own movement, castling
+		/// with its right held, en passant onto the square the last double step passed, and no move
+		/// that leaves the mover's king in check.
+		/// </summary>
+		public bool IsLegal(Move move)
+		{
+			int from = move.OldPos;
+			int to = move.NewPos;
+			byte piece = squares[from];
+			if (piece == 0 || Side(piece) != player || (squares[to] != 0 && Side(squares[to]) == player))
+				return false;
+			if ((piece & 0x0f) == 6 && from == (player == 0 ? 4 : 60) && (to - from == 2 || from - to == 2))
+			{
+				// Castling: the right, empty squares up to the rook, the king neither in check nor
+				// passing an attacked square; the square it lands on is tried below.
+				int step = to > from ? 1 : -1;
+				string right = step == 1 ? "K" : "Q";
+				if (castling.IndexOf(player == 0 ? right : right.ToLower()) < 0)
+					return false;
+				for (int s = from + step; s != (step == 1 ? from + 3 : from - 4); s += step)
+					if (squares[s] != 0)
+						return false;
+				if (Attacked(from, 1 - player) || Attacked(from + step, 1 - player))
+					return false;
+			}
+			else if (!Reaches(from, to))
+				return false;
+			Rules after = new Rules(this);
+			after.MakeMove(CreateMove((byte) from, (byte) to, 0));
+			byte king = (byte) (6 | (player == 1 ? 0x10 : 0));
+			for (int s = 0; s < 64; s++)
+				if (after.squares[s] == king)
+					return !after.Attacked(s, 1 - player);
+			return true;
+		}
+
+		private static int Side(byte piece)
+		{
+			return (piece & 0x10) != 0 ? 1 : 0;
+		}
+
+		/// <summary>
+		/// Whether the piece on from moves to to by its own movement, castling aside: only the
+		/// knight jumps; a pawn steps forward onto an empty square, twice from its home rank, and
+		/// takes diagonally a piece or onto the en passant square.
+		/// </summary>
+		private bool Reaches(int from, int to)
+		{
+			byte piece = squares[from];
+			int df = (to & 7) - (from & 7);
+			int dr = (to >> 3) - (from >> 3);
+			int adf = Math.Abs(df);
+			int adr = Math.Abs(dr);
+			switch (piece & 0x0f)
+			{
+				case 1:
+					int dir = Side(piece) == 0 ? 1 : -1;
+					if (adf == 1 && dr == dir)
+						return squares[to] != 0 || to == epSquare;
+					if (df != 0 || squares[to] != 0)
+						return false;
+					return dr == dir || (dr == 2 * dir && squares[from + 8 * dir] == 0
+						&& (from >> 3) == (dir == 1 ? 1 : 6));
+				case 2:
+					return adf * adr == 2;
+				case 3:
+					if (adf != adr)
+						return false;
+					break;
+				case 4:
+					if (df != 0 && dr != 0)
+						return false;
+					break;
+				case 5:
+					if (adf != adr && df != 0 && dr != 0)
+						return false;
+					break;
+				case 6:
+					return adf <= 1 && adr <= 1;
+				default:
+					return false;
+			}
+			// A bishop, rook or queen needs each square between empty.
+			int stepBy = Math.Sign(dr) * 8 + Math.Sign(df);
+			if (stepBy == 0)
+				return false;
+			for (int s = from + stepBy; s != to; s += stepBy)
+				if (squares[s] != 0)
+					return false;
+			return true;
+		}
+
+		/// <summary>Whether a piece of the side attacks the square.</summary>
+		private bool Attacked(int square, int side)
+		{
+			for (int s = 0; s < 64; s++)
+			{
+				byte piece = squares[s];
+				if (piece == 0 || Side(piece) != side)
+					continue;
+				if ((piece & 0x0f) == 1)
+				{
+					// A pawn attacks the squares diagonally ahead, whatever stands there.
+					if (Math.Abs((square & 7) - (s & 7)) == 1 && (square >> 3) - (s >> 3) == (side == 0 ? 1 : -1))
+						return true;
+				}
+				else if (Reaches(s, square))
+					return true;
+			}
+			return false;
+		}
+
 		/// <summary>Makes the move: castling moves the rook, en passant takes the pawn.</summary>
 		public void MakeMove(Move move)
 		{

@@ -1,3 +1,5 @@
+using System;
+using System.Drawing;
 using System.IO;
 using System.Windows.Forms;
 using Rendario.TrainingApps.Common;
@@ -16,6 +18,19 @@ namespace Rendario.TrainingApps.Trainer
 		{
 			StartPosition = FormStartPosition.Manual;
 			Bounds = Screen.PrimaryScreen.Bounds;
+		}
+
+		/// <summary>
+		/// A new border (the window header option) changes the client area; Mono resizes its
+		/// window to it only when the size changes, so the form steps through another size back to
+		/// the screen's bounds.
+		/// </summary>
+		protected override void OnStyleChanged(EventArgs e)
+		{
+			base.OnStyleChanged(e);
+			Rectangle screen = Screen.PrimaryScreen.Bounds;
+			Bounds = new Rectangle(screen.X, screen.Y, screen.Width, screen.Height - 1);
+			Bounds = screen;
 		}
 
 		/// <summary>

@@ -20,6 +20,10 @@ namespace Rendario.Utility
 		private VirtualForm parent;
 		private string caption;
 		private DialogResult dialogResult = DialogResult.None;
+		// the screen's menu items, built on first read and again after ForceMenuChanged or a
+		// language change
+		private MenuItem[] menuItems;
+		private bool menuBuilt = false;
 		// added controls and their portrait bounds
 		private ArrayList controls = new ArrayList();
 		private ArrayList portairBounds = new ArrayList();
@@ -86,16 +90,21 @@ namespace Rendario.Utility
 		}
 
 		/// <summary>
-		/// The screen's own menu items, built anew by GetCustomMenuItems; null when it builds none.
+		/// The screen's own menu items, built once by GetCustomMenuItems and kept, so that what a
+		/// screen sets on them lasts; null when it builds none.
 		/// </summary>
 		public MenuItem[] MenuItems
 		{
 			get
 			{
-				MenuItem[] items = GetCustomMenuItems();
-				if (items != null && items.Length == 0)
-					return null;
-				return items;
+				if (!menuBuilt)
+				{
+					menuItems = GetCustomMenuItems();
+					if (menuItems != null && menuItems.Length == 0)
+						menuItems = null;
+					menuBuilt = true;
+				}
+				return menuItems;
 			}
 		}
 
@@ -128,16 +137,17 @@ namespace Rendario.Utility
 		}
 
 		/// <summary>
-		/// Shows the parent and tells it of the close, or, without a parent, raises the manager's
-		/// FormClose.
+		/// Tells the parent of the close, then shows it unless it has shown another screen; without
+		/// a parent, raises the manager's FormClose.
 		/// </summary>
 		public void Close()
 		{
 			OnClose();
 			if (parent != null)
 			{
-				parent.Show();
 				parent.OnChildClose(this);
+				if (manager.ActiveForm == this)
+					parent.Show();
 			}
 			else
 			{
@@ -146,10 +156,11 @@ namespace Rendario.Utility
 		}
 
 		/// <summary>
-		/// Rebuilds the menu now when this screen is the one shown.
+		/// Builds the menu items anew, and provides them now when this screen is the one shown.
 		/// </summary>
 		public void ForceMenuChanged()
 		{
+			menuBuilt = false;
 			if (manager.ActiveForm == this)
 				manager.OnProvideCustomMenu(this, MenuItems);
 		}
@@ -192,9 +203,19 @@ namespace Rendario.Utility
 			}
 		}
 
+		/// <summary>
+		/// Built menu items are built anew in the new language, each keeping its Enabled state.
+		/// </summary>
 		internal void LanguageChanged()
 		{
 			OnLanguageChanged();
+			MenuItem[] old = menuItems;
+			menuBuilt = false;
+			if (old == null)
+				return;
+			MenuItem[] items = MenuItems;
+			for (int i = 0; items != null && i < items.Length && i < old.Length; i++)
+				items[i].Enabled = old[i].Enabled;
 		}
 
 		protected virtual void OnShow()

@@ -97,7 +97,7 @@ namespace Rendario.Utility
 				form.LanguageChanged();
 			// the menu of the shown screen takes the new texts
 			if (activeForm != null)
-				activeForm.ForceMenuChanged();
+				OnProvideCustomMenu(activeForm, activeForm.MenuItems);
 		}
 	}
 }

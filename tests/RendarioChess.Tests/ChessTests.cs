@@ -103,6 +103,55 @@ namespace Rendario.Chess.Tests
 			Assert.Equal(0, rules[Sq("e2")]);
 		}
 
+		private static bool Legal(Rules rules, string move)
+		{
+			return rules.IsLegal(rules.CreateMove(Sq(move.Substring(0, 2)), Sq(move.Substring(2)), 0));
+		}
+
+		[Fact]
+		public void IsLegalKnowsTheRulesOfChess()
+		{
+			// A position, a legal move in it, an illegal one.
+			string[] cases = {
+				// the queen's diagonal, not a knight's jump; a rook's line, not a diagonal
+				"4k3/8/8/8/4Q3/8/8/4K3 w", "e4c6", "e4c5",
+				"4k3/8/8/8/8/8/8/R3K3 w", "a1a8", "a1b2",
+				// only the knight jumps; no capture of one's own piece
+				"4k3/8/8/8/8/8/PP1P4/RN2K3 w", "b1a3", "a1a3",
+				"4k3/8/8/8/8/8/PP1P4/RN2K3 w", "b1c3", "b1d2",
+				// pawns: two steps only from home and over an empty square, diagonally only to take
+				"4k3/8/8/8/8/4P3/8/4K3 w", "e3e4", "e3e5",
+				"4k3/8/8/8/8/3pn3/4P3/4K3 w", "e2d3", "e2e4",
+				"4k3/8/8/8/8/8/4P3/4K3 w", "e2e4", "e2d3",
+				// only the side to move
+				"4k3/4p3/8/8/8/8/8/4K3 b", "e7e5", "e1e2",
+				// a pinned rook; the king stepping into check
+				"4r1k1/8/8/8/8/8/4R3/4K3 w", "e2e8", "e2d2",
+				"4k3/8/8/8/8/8/3r4/4K3 w", "e1d2", "e1f2",
+				// castling: its right, empty squares, not out of, through or into check
+				"r3k2r/8/8/8/8/8/8/R3K2R w Kkq", "e1g1", "e1c1",
+				"4k3/8/8/8/8/8/8/RN2K2R w KQ", "e1g1", "e1c1",
+				"4k3/8/8/8/8/8/5r2/R3K2R w KQ", "e1c1", "e1g1",
+				"4k3/8/8/8/8/8/6r1/R3K2R w KQ", "e1c1", "e1g1",
+				"4r1k1/8/8/8/8/8/8/R3K2R w KQ", "e1d1", "e1g1",
+				// no en passant without the square of a double step
+				"4k3/8/8/3pP3/8/8/8/4K3 w", "e5e6", "e5d6" };
+			Rules rules = new Rules();
+			for (int i = 0; i < cases.Length; i += 3)
+			{
+				rules.SetFEN(cases[i]);
+				Assert.True(Legal(rules, cases[i + 1]), cases[i] + " " + cases[i + 1]);
+				Assert.False(Legal(rules, cases[i + 2]), cases[i] + " " + cases[i + 2]);
+			}
+			// En passant onto the square the double step passed, only right after it.
+			rules.SetFEN("4k3/3p4/8/4P3/8/8/8/4K3 b");
+			rules.MakeMove(rules.CreateMove(Sq("d7"), Sq("d5"), 0));
+			Assert.True(Legal(rules, "e5d6"));
+			rules.MakeMove(rules.CreateMove(Sq("e1"), Sq("e2"), 0));
+			rules.MakeMove(rules.CreateMove(Sq("e8"), Sq("e7"), 0));
+			Assert.False(Legal(rules, "e5d6"));
+		}
+
 		[Fact]
 		public void AsStringWritesLongAlgebraic()
 		{

@@ -113,7 +113,14 @@ namespace Rendario.Controls.Tests
 			Assert.Equal(Sq("e7"), made.OldPos);
 			Assert.Equal(Sq("e5"), made.NewPos);
 
+			// An illegal move is dropped: no event, the position stays.
 			made = null;
+			ClickSquare(board, "d2", true);
+			ClickSquare(board, "d5", true);
+			Assert.Null(made);
+			Assert.Equal(0, board.Position[Sq("d5")]);
+			Assert.Equal(0, board.Position.Player);
+
 			board.Locked = true;
 			ClickSquare(board, "d2", true);
 			ClickSquare(board, "d4", true);

@@ -243,7 +243,8 @@ namespace Rendario.TrainingApps.Trainer.Tests
 		{
 			SignIn();
 			Open(course.PracticeData[1].TreeNode, "practiceButton");
-			// The opponent's Qb6xb2 comes first.
+			// The user's Qd2-d8, then the opponent's Rc8xd8.
+			Play("d2", "d8");
 			Assert.True(Trainer.PumpUntil(new Condition(Asked), 5000));
 			Trainer.Click(Player("notationButton"));
 			object screen = Player("notationForm");
@@ -251,7 +252,7 @@ namespace Rendario.TrainingApps.Trainer.Tests
 			Assert.Equal("Exercise 2", ((Label) Trainer.Get(screen, "headerLabel")).Text);
 			Notation notation = (Notation) Trainer.Get(screen, "notation");
 			Assert.Equal(2, notation.SelectedCounter);
-			Assert.Equal("Qb6xb2", Trainer.Get(notation.Elements[notation.Elements.Count - 1], "text"));
+			Assert.Equal("Rc8xd8", Trainer.Get(notation.Elements[notation.Elements.Count - 1], "text"));
 			Trainer.Click(Trainer.Get(screen, "backButton"));
 			Assert.Same(player, vm.ActiveForm);
 			Trainer.End(form);
@@ -303,6 +304,13 @@ namespace Rendario.TrainingApps.Trainer.Tests
 				Assert.Equal(board.Top, notation.Top);
 				Assert.Equal(board.Height, notation.Height);
 				Assert.False(((Control) Player("advancedButton")).Visible);
+				// Shown, the player keeps its Board size item disabled.
+				((VirtualForm) player).Show();
+				Assert.False(((ContextMenu) Trainer.Get(form, "contextMenu")).MenuItems[1].Enabled);
+				// A language change builds the items anew and keeps it so.
+				Trainer.Click(((MenuItem) Trainer.Get(form, "miFileLanguage")).MenuItems[1]);
+				Assert.False(((ContextMenu) Trainer.Get(form, "contextMenu")).MenuItems[1].Enabled);
+				Assert.Equal(((VirtualFormManager) Trainer.Get(form, "vmanager")).LocaleManager["ADVANCED"], ((ContextMenu) Trainer.Get(form, "contextMenu")).MenuItems[1].Text);
 				Assert.Equal(313, ((Control) Trainer.Get(Trainer.Get(form, "navigatorForm"), "combo")).Width);
 				Trainer.End(form);
 			}

@@ -66,6 +66,10 @@ namespace Rendario.TrainingApps.Trainer.Tests
 			Trainer.Click(Trainer.Get(account, "okButton"));
 			Assert.Equal(new string[] { "|Please select a user" }, Trainer.Dialogs.ToArray(typeof(string)));
 			Assert.Same(account, vm.ActiveForm);
+			// A name that is not a user cannot be typed in.
+			users.Text = "Boris";
+			Trainer.Click(Trainer.Get(account, "okButton"));
+			Assert.NotEqual("Boris", Accounts().ActiveUser);
 			SignIn(0);
 			Assert.Same(Field("navigatorForm"), vm.ActiveForm);
 			Assert.Equal("Guest", form.Options.ActiveUser);
@@ -197,6 +201,11 @@ namespace Rendario.TrainingApps.Trainer.Tests
 			object navigator = Field("navigatorForm");
 			object filter = Trainer.Get(navigator, "filterForm");
 			TaskManager tasks = (TaskManager)Field("taskManager");
+			// While an exercise runs the navigator offers Cancel; accepting a filter takes it away.
+			Tree().SelectedNode = Tree().Nodes[1];
+			Trainer.Click(Trainer.Get(navigator, "practiceButton"));
+			Trainer.Click(Trainer.Get(Field("playerForm"), "navigatorButton"));
+			Assert.True(Visible("cancelButton"));
 			Trainer.Click(Trainer.Get(navigator, "filterButton"));
 			Assert.Same(filter, vm.ActiveForm);
 			((CheckBox)Trainer.Get(filter, "useFilterBox")).Checked = true;
@@ -205,6 +214,8 @@ namespace Rendario.TrainingApps.Trainer.Tests
 			to.SelectedIndex = 0;
 			Trainer.Click(Trainer.Get(filter, "okButton"));
 			Assert.Same(navigator, vm.ActiveForm);
+			Assert.False(Visible("cancelButton"));
+			Assert.False(((ContextMenu)Field("contextMenu")).MenuItems.Contains((MenuItem)Trainer.Get(navigator, "miCancel")));
 			Assert.Equal((short)20, tasks.Filter.MaxDifficulty);
 			// Only the third exercise is as easy as 20: practice from the first theme opens it.
 			Tree().SelectedNode = Tree().Nodes[0];
@@ -222,7 +233,7 @@ namespace Rendario.TrainingApps.Trainer.Tests
 			object options = Field("optionsForm");
 			Trainer.Click(Field("miFileOptions"));
 			Assert.Same(options, vm.ActiveForm);
-			((RadioButton)Trainer.Get(options, "largeSizeButton")).Checked = true;
+			((RadioButton)Trainer.Get(options, "mediumSizeButton")).Checked = true;
 			((CheckBox)Trainer.Get(options, "invertBoardBox")).Checked = false;
 			((CheckBox)Trainer.Get(options, "showHighlightedBox")).Checked = true;
 			((CheckBox)Trainer.Get(options, "showWindowHeaderBox")).Checked = false;
@@ -232,20 +243,22 @@ namespace Rendario.TrainingApps.Trainer.Tests
 			saved.Load();
 			PlayerOptions[] both = new PlayerOptions[] { form.Options.PlayerOptions, saved.PlayerOptions };
 			foreach (PlayerOptions o in both)
-				Assert.Equal("Large False True False", o.BoardSize + " " + o.InvertBoard + " " + o.ShowHighlighted + " " + o.ShowWindowHeader);
-			Assert.Equal(8 * 30 + 2, ((Control)Trainer.Get(Field("playerForm"), "board")).Width);
+				Assert.Equal("Medium False True False", o.BoardSize + " " + o.InvertBoard + " " + o.ShowHighlighted + " " + o.ShowWindowHeader);
+			Assert.Equal(8 * 24 + 2, ((Control)Trainer.Get(Field("playerForm"), "board")).Width);
+			// Without the header the player's status row, moved down, stays in the window.
+			Assert.True(((Control)Trainer.Get(Field("playerForm"), "scoreLabel")).Bottom <= form.ClientSize.Height);
 
 			Trainer.Click(Field("miFileOptions"));
-			Assert.True(((RadioButton)Trainer.Get(options, "largeSizeButton")).Checked);
+			Assert.True(((RadioButton)Trainer.Get(options, "mediumSizeButton")).Checked);
 			((RadioButton)Trainer.Get(options, "smallSizeButton")).Checked = true;
 			((CheckBox)Trainer.Get(options, "invertBoardBox")).Checked = true;
 			Trainer.Click(Trainer.Get(options, "backButton"));
 			Assert.Same(Field("navigatorForm"), vm.ActiveForm);
-			Assert.True(((RadioButton)Trainer.Get(options, "largeSizeButton")).Checked);
+			Assert.True(((RadioButton)Trainer.Get(options, "mediumSizeButton")).Checked);
 			Assert.False(((CheckBox)Trainer.Get(options, "invertBoardBox")).Checked);
 			saved.Load();
-			Assert.Equal(BoardSize.Large, form.Options.PlayerOptions.BoardSize);
-			Assert.Equal(BoardSize.Large, saved.PlayerOptions.BoardSize);
+			Assert.Equal(BoardSize.Medium, form.Options.PlayerOptions.BoardSize);
+			Assert.Equal(BoardSize.Medium, saved.PlayerOptions.BoardSize);
 			Trainer.End(form);
 		}
 

@@ -121,10 +121,10 @@ namespace Rendario.Utility.Tests
 			Assert.True(child.Button.Visible);
 			Assert.Equal(new object[] { "parent.show", "menu none", "child.show", "menu Hello" }, log.ToArray());
 
-			// a child's close shows the parent, then tells it; no FormClose
+			// a child's close tells the parent, then shows it; no FormClose
 			log.Clear();
 			child.Close();
-			Assert.Equal(new object[] { "child.close", "parent.show", "menu none", "parent.child child" }, log.ToArray());
+			Assert.Equal(new object[] { "child.close", "parent.child child", "parent.show", "menu none" }, log.ToArray());
 			Assert.Same(parent, manager.ActiveForm);
 			Assert.True(host.Controls.Contains(parent.Button));
 			Assert.False(host.Controls.Contains(child.Button));
