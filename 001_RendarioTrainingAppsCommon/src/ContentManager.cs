@@ -264,6 +264,9 @@ namespace Rendario.TrainingApps.Common
 			{
 				//Remove trailing tabs
 				line = line.TrimEnd ('\t');
+				//Skip blank lines
+				if (line.Length == 0)
+					continue;
 				int newLevel;
 				//Handle leading tabs
 				for (newLevel=0; line[newLevel] == '\t'; newLevel++){}
@@ -432,11 +435,17 @@ namespace Rendario.TrainingApps.Common
 			// file throws EndOfStreamException.
 			FileStream inFile = new FileStream (diffname, System.IO.FileMode.Open);
 			System.IO.BinaryReader r = new System.IO.BinaryReader (inFile);
-			for (int i=0; i < course.TotalExercises; i++)
+			try
 			{
-				course.PracticeData[i].Difficulty = r.ReadInt16 ();
+				for (int i=0; i < course.TotalExercises; i++)
+				{
+					course.PracticeData[i].Difficulty = r.ReadInt16 ();
+				}
 			}
-			r.Close ();
+			finally
+			{
+				r.Close ();
+			}
 			return course;
 		}
 

@@ -173,8 +173,8 @@ namespace Rendario.TrainingApps.Common
         for(int i = 0; i < boardSizePanel.Controls.Count; i++)
         {
           ctrl = boardSizePanel.Controls[i];
-          // The panel itself keeps its 230x60 size, while its children double. At the last button
-          // this gives Y = 80 and height = 40.
+          // The base call has doubled the panel with the other added controls, to 460x120; its
+          // children double here. At the last button this gives Y = 80 and height = 40.
           ctrl.Location = new Point(ctrl.Location.X * 2, ctrl.Location.Y * 2);
           ctrl.Size = new Size(ctrl.Size.Width * 2, ctrl.Size.Height * 2);
         }

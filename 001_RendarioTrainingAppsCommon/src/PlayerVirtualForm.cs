@@ -193,7 +193,7 @@ namespace Rendario.TrainingApps.Common
 
 				timeStaticLabel.Location= new Point(143*m,board.Bottom-2*m);
 				scoreStaticLabel.Location= new Point(143*m,timeStaticLabel.Bottom);
-				timeLabel.Location		= new Point(183*m,board.Bottom-2);
+				timeLabel.Location		= new Point(183*m,board.Bottom-2*m);
 				scoreLabel.Location		= new Point(183*m,timeLabel.Bottom);
 			}
 			else

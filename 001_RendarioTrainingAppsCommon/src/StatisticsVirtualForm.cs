@@ -522,8 +522,8 @@ namespace Rendario.TrainingApps.Common
         private void courseCombo_SelectedIndexChanged(object sender, EventArgs e)
         {
             int courseIndex = courseCombo.SelectedIndex;
-            // No course is selected, so the theme list and totals are cleared. The exercise detail
-            // labels are left untouched on this path.
+            // No course is selected, so the theme list and totals are cleared, and the theme
+            // handler clears the exercise list and details.
             if (courseIndex == -1)
             {
                 // çíà÷åíèå íå âûáðàíî
@@ -532,6 +532,7 @@ namespace Rendario.TrainingApps.Common
                 successLabel.Text = null;
                 solvedLevel.Value = 0;
                 successLevel.Value = 0;
+                themeCombo_SelectedIndexChanged(null, EventArgs.Empty);
             }
             else
             {

@@ -77,12 +77,12 @@ namespace Rendario.Controls
 		}
 
 		/// <summary>
-		/// The 1-pixel border is subtracted before dividing. y is checked against Width, not
-		/// Height.
+		/// The 1-pixel border is subtracted before dividing; a point on the right or bottom border
+		/// or past it is outside.
 		/// </summary>
 		private Point XYToPoint(int x, int y)
 		{
-			if ((x < 0) || (y < 0) || (x > Width) || (y > Width))
+			if ((x < 0) || (y < 0) || (x >= Width - 1) || (y >= Height - 1))
 				return new Point(-1,-1);
 
 			return new Point((x - 1) / cellSize, (y - 1) / cellSize);
@@ -150,6 +150,7 @@ namespace Rendario.Controls
 			if (pcsBitmap != null) pcsBitmap.Dispose();
 			pcsBitmap = new Bitmap(pcsBitmapStr);
 			pcsSize = pcsBitmap.Height;
+			if (imgAttr != null) imgAttr.Dispose();
 			imgAttr = new ImageAttributes();
 			// Pixel (0,0) of the piece strip is treated as transparent when pieces are drawn.
 			imgAttr.SetColorKey(pcsBitmap.GetPixel(0,0), pcsBitmap.GetPixel(0,0));
@@ -177,8 +178,8 @@ namespace Rendario.Controls
 		}
 
 		/// <summary>
-		/// Bitmaps are released only on explicit disposal; the static pens are shared and not
-		/// disposed.
+		/// Bitmaps and the image attributes are released only on explicit disposal; the static pens
+		/// are shared and not disposed.
 		/// </summary>
 		protected override void Dispose(bool disposing)
 		{
@@ -188,11 +189,13 @@ namespace Rendario.Controls
 				if (pcsBitmap != null) pcsBitmap.Dispose();
 				if (buffer != null) buffer.Dispose();
 				if (buffer2 != null) buffer2.Dispose();
+				if (imgAttr != null) imgAttr.Dispose();
 				
 				brdBitmap = null;
 				pcsBitmap = null;
 				buffer = null;
 				buffer2 = null;
+				imgAttr = null;
 			}
 
 			base.Dispose( disposing );

@@ -219,6 +219,11 @@ namespace Rendario.Controls.Tests
 			Click(selector, 5, 1 + Cell + 5);
 			ClickSquare(board, "e4", false);
 			Assert.Equal("8/8/8/8/8/8/8/8", board.BoardEPD);
+			// A release below the palette or on its right border keeps the selection.
+			Click(selector, 1 + 3 * Cell + 5, 2 * Cell + 10);
+			Assert.Equal(BoardSelector.Eraser, selector.Selected);
+			Click(selector, selector.Width - 1, 5);
+			Assert.Equal(BoardSelector.Eraser, selector.Selected);
 		}
 	}
 }

@@ -307,6 +307,13 @@ namespace Rendario.TrainingApps.Trainer.Tests
 				Directory.SetCurrentDirectory(cwd);
 			}
 			Assert.Equal(File.ReadAllBytes(dir + "course.dif"), File.ReadAllBytes(Path.Combine(temp, "course1.txt")));
+			// Blank lines and lines of tabs in a course file are skipped.
+			string[] lines = File.ReadAllLines(dir + "course_English.txt");
+			string spaced = Path.Combine(temp, "spaced.txt");
+			File.WriteAllText(spaced, lines[0] + "\n\n" + String.Join("\n\t\t\n", lines, 1, lines.Length - 1) + "\n");
+			Course course = new ContentManager().AddCourse(spaced);
+			Assert.Equal(content.GetCourse(0).TotalExercises, course.TotalExercises);
+			Assert.Equal(content.GetCourse(0).TotalExamples, course.TotalExamples);
 		}
 	}
 }
