@@ -1,3 +1,0 @@
-namespace Rendario.TrainingApps.Player 
-{
-}
