@@ -41,10 +41,10 @@ namespace Rendario.TrainingApps.Common
         private ContentManager contentManager;
 
         /// <summary>
-        /// Ñîçäàåò ôîðìó è îòîáðàæàåò åå íà ýêðàíå óñòðîéñòâà.
+        /// Создает форму и отображает ее на экране устройства.
         /// </summary>
-        /// <param name="manager">Ìåíåäæåð âèðòóàëüíûõ ôîðì.</param>
-        /// <param name="contentManager">Ìåíåäæåð êîíòåíòà.</param>
+        /// <param name="manager">Менеджер виртуальных форм.</param>
+        /// <param name="contentManager">Менеджер контента.</param>
         public StatisticsVirtualForm(Utility.VirtualFormManager manager, ContentManager contentManager, AccountManager accountManager)
             : base(manager)
         {
@@ -64,7 +64,7 @@ namespace Rendario.TrainingApps.Common
         }
         
         /// <summary>
-        /// Íàçíà÷àåò êíîïêàì îêîííîé ôîðìû ñîáñòâåííîé äëÿ äàííîé ôîðìû ôóíêöèîíàëüíîñòü.
+        /// Назначает кнопкам оконной формы собственной для данной формы функциональность.
         /// </summary>
         protected override MenuItem[] GetCustomMenuItems()
         {
@@ -121,7 +121,7 @@ namespace Rendario.TrainingApps.Common
 
 
 
-        #region Ïîðòðåòíàÿ è ëàíäøàôòíàÿ îðèåíòàöè¨
+        #region Портретная и ландшафтная ориентация
 
         /// <summary>
         /// This restores the bold 10pt fonts after base.LoadPortair, undoing the smaller 8pt fonts
@@ -138,7 +138,7 @@ namespace Rendario.TrainingApps.Common
         }
 
         /// <summary>
-        /// Âûïîëíÿåò öåïî÷êó îïåðàöèé, íåîáõîäèìûõ äëÿ ïåðåêëþ÷åíèÿ ãîðèçîíòàëüíîãî èçîáðàæåíèÿ.
+        /// Выполняет цепочку операций, необходимых для переключения горизонтального изображения.
         /// </summary>
         public override void RotateForm()
         {
@@ -223,7 +223,7 @@ namespace Rendario.TrainingApps.Common
 
 
         /// <summary>
-        /// Âûïîëíÿåò öåïî÷êó îïåðàöèé, íåîáõîäèìûõ äëÿ èçìåíåíèÿ ðàçìåðîâ ôîðìû â ñëó÷àå ñìåíû óñòðîéñòâà èëè åãî îðèåíòàöèè.
+        /// Выполняет цепочку операций, необходимых для изменения размеров формы в случае смены устройства или его ориентации.
         /// </summary>
         public override void CheckScreenResolution()
         {
@@ -272,7 +272,7 @@ namespace Rendario.TrainingApps.Common
 
 
         /// <summary>
-        /// Ñîçäàåò èíäèêàòîðû, ÷àñòü èíòåðôåéñà ôîðìû.
+        /// Создает индикаторы, часть интерфейса формы.
         /// </summary>
         private void InitControls()
         {
@@ -284,7 +284,7 @@ namespace Rendario.TrainingApps.Common
             courseStaticLabel.Text = "Course:";
             AddControl(courseStaticLabel);
 
-            // äîáàâëåíèå êîìáî-áîêñà âûáîðà êóðñà
+            // добавление комбо-бокса выбора курса
             courseCombo = new ComboBox();
             courseCombo.Location = new System.Drawing.Point(2, 20);
             courseCombo.Size = new System.Drawing.Size(Manager.Host.Width - 4, 20);
@@ -299,7 +299,7 @@ namespace Rendario.TrainingApps.Common
             themeStaticLabel.Text = "Theme:";
             AddControl(themeStaticLabel);
 
-            // äîáàâëåíèå êîìáî-áîêñà âûáîðà òåìû
+            // добавление комбо-бокса выбора темы
             themeCombo = new ComboBox();
             themeCombo.Location = new System.Drawing.Point(2, 65);
             themeCombo.Size = new System.Drawing.Size(Manager.Host.Width - 4, 20);
@@ -322,7 +322,7 @@ namespace Rendario.TrainingApps.Common
             successStaticLabel.Text = "Success:";
             AddControl(successStaticLabel);
 
-            // Ñîçäàåì öâåòîâóþ ñõåìó åìêîñòè ëèíåéíûõ èíäèêàòîðîâ
+            // Создаем цветовую схему емкости линейных индикаторов
             ColorSection[] inactive = new ColorSection[20];
             ColorSection[] active = new ColorSection[20];
             for (int i = 0; i < 20; i++)
@@ -392,7 +392,7 @@ namespace Rendario.TrainingApps.Common
             exerciseStaticLabel.Text = "Exercise:";
             AddControl(exerciseStaticLabel);
 
-            // äîáàâëåíèå êîìáî-áîêñà âûáîðà ôàéëà
+            // добавление комбо-бокса выбора файла
             exerciseCombo = new ComboBox();
             exerciseCombo.Location = new System.Drawing.Point(104, 174);
             exerciseCombo.Size = new System.Drawing.Size(Manager.Host.Width - 2 - 104, 20);
@@ -461,7 +461,7 @@ namespace Rendario.TrainingApps.Common
         }
 
         /// <summary>
-        /// Ñîçäàåò êíîïêè, ÷àñòü èíòåðôåéñà ôîðìû.
+        /// Создает кнопки, часть интерфейса формы.
         /// </summary>
         private void InitButtons()
         {
@@ -490,7 +490,7 @@ namespace Rendario.TrainingApps.Common
 
 
         /// <summary>
-        /// Âûïîëíÿåòñÿ ïðè íàæàòèè íà êíîïêó "back".
+        /// Выполняется при нажатии на кнопку "back".
         /// </summary>
         private void backButton_Click(object sender, EventArgs e)
         {
@@ -499,11 +499,11 @@ namespace Rendario.TrainingApps.Common
 
 
         /// <summary>
-        /// Ïåðåçàãðóæàåò èíôîðìàöèîííûå äàííûå.
+        /// Перезагружает информационные данные.
         /// </summary>
         public void ReloadData()
         {
-            // çàïîëíÿåì êîìáèê-áîêñ âûáîðà êóðñà
+            // заполняем комбик-бокс выбора курса
             courseCombo.Items.Clear();
             for (int i = 0; i < contentManager.CourseCount; i++)
             {
@@ -517,7 +517,7 @@ namespace Rendario.TrainingApps.Common
         }
 
         /// <summary>
-        /// Âûïîëíÿåòñÿ ïðè èçìåíåíèè âûáîðà â êîìáèê-áîêñå âûáîðà êóðñà.
+        /// Выполняется при изменении выбора в комбик-боксе выбора курса.
         /// </summary>
         private void courseCombo_SelectedIndexChanged(object sender, EventArgs e)
         {
@@ -526,7 +526,7 @@ namespace Rendario.TrainingApps.Common
             // handler clears the exercise list and details.
             if (courseIndex == -1)
             {
-                // çíà÷åíèå íå âûáðàíî
+                // значение не выбрано
                 themeCombo.Items.Clear();
                 solvedLabel.Text = null;
                 successLabel.Text = null;
@@ -536,7 +536,7 @@ namespace Rendario.TrainingApps.Common
             }
             else
             {
-                // îáíîâëÿåì êîìáèê-áîêñ âûáîðà òåì
+                // обновляем комбик-бокс выбора тем
                 themeCombo.Items.Clear();
                 Course course = contentManager.GetCourse(courseIndex);
                 TreeNode root = course.Root;
@@ -593,7 +593,7 @@ namespace Rendario.TrainingApps.Common
         private int[] themeIndices;
 
         /// <summary>
-        /// Âûïîëíÿåòñÿ ïðè èçìåíåíèè âûáîðà â êîìáèê-áîêñå âûáîðà òåìû.
+        /// Выполняется при изменении выбора в комбик-боксе выбора темы.
         /// </summary>
         private void themeCombo_SelectedIndexChanged(object sender, EventArgs e)
         {
@@ -607,7 +607,7 @@ namespace Rendario.TrainingApps.Common
             // empty.
             if (courseIndex == -1 || themeIndex == -1)
             {
-                // çíà÷åíèå íå âûáðàíî
+                // значение не выбрано
                 solvedLabel.Text = null;
                 successLabel.Text = null;
                 solvedLevel.Value = 0;
@@ -626,12 +626,12 @@ namespace Rendario.TrainingApps.Common
                 ThemeTag tag = course.Root.Nodes[themeIndex].Tag as ThemeTag;
                 UserStatistics stats = accountManager.ActiveUserStats;
 
-                // âñåãî ðåøåíî óïðàæíåíèé
+                // всего решено упражнений
                 int totalScore = 0;
                 int maxScore = 0;
-                // âñåãî óïðàæíåíèé ðåøåíî
+                // всего упражнений решено
                 int solvedExercises = 0;
-                // èíäåêñû ðåøåííûõ óïðàæíåíèé
+                // индексы решенных упражнений
                 System.Collections.ArrayList solvedList = new System.Collections.ArrayList();
 
                 exerciseCombo.Items.Clear();
@@ -689,7 +689,7 @@ namespace Rendario.TrainingApps.Common
         }
 
         /// <summary>
-        /// Âûïîëíÿåòñÿ ïðè èçìåíåíèè âûáîðà â êîìáèê-áîêñå âûáîðà óïðàæíåíèÿ.
+        /// Выполняется при изменении выбора в комбик-боксе выбора упражнения.
         /// </summary>
         private void exerciseCombo_SelectedIndexChanged(object sender, EventArgs e)
         {
@@ -702,7 +702,7 @@ namespace Rendario.TrainingApps.Common
             // check before a theme has been processed depends on that array already existing.
             if (exerciseIndex == -1 || exerciseIndex < 0 || exerciseIndex >= exerciseIndices.Length)
             {
-                // çíà÷åíèå íå âûáðàíî
+                // значение не выбрано
                 scoreLabel.Text = null;
                 exerciseSuccessLabel.Text = null;
                 penaltyLabel.Text = null;
