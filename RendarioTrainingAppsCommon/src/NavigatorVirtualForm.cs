@@ -210,33 +210,33 @@ namespace Rendario.TrainingApps.Common
             
             // Passing the images through an ImageList whose ImageSize is set redraws them at the
             // scaled size, so the 21x17 icons become 42x34 when scale is 2.
-            ImageList imgList1 = new ImageList();
-            imgList1.Images.Add(cancelButton.Image);
-            imgList1.Images.Add(practiceButton.Image);
-            imgList1.Images.Add(theoryButton.Image);
-            imgList1.Images.Add(testButton.Image);
-            imgList1.Images.Add(statsButton.Image);
-            imgList1.Images.Add(filterButton.Image);
-            imgList1.ImageSize = new Size(21 * scale, 17 * scale);
-            cancelButton.Image = imgList1.Images[0];
-            practiceButton.Image = imgList1.Images[1];
-            theoryButton.Image = imgList1.Images[2];
-            testButton.Image = imgList1.Images[3];
-            statsButton.Image = imgList1.Images[4];
-            filterButton.Image = imgList1.Images[5];
+            ImageList buttonImages = new ImageList();
+            buttonImages.Images.Add(cancelButton.Image);
+            buttonImages.Images.Add(practiceButton.Image);
+            buttonImages.Images.Add(theoryButton.Image);
+            buttonImages.Images.Add(testButton.Image);
+            buttonImages.Images.Add(statsButton.Image);
+            buttonImages.Images.Add(filterButton.Image);
+            buttonImages.ImageSize = new Size(21 * scale, 17 * scale);
+            cancelButton.Image = buttonImages.Images[0];
+            practiceButton.Image = buttonImages.Images[1];
+            theoryButton.Image = buttonImages.Images[2];
+            testButton.Image = buttonImages.Images[3];
+            statsButton.Image = buttonImages.Images[4];
+            filterButton.Image = buttonImages.Images[5];
 
             // Tree icons are rebuilt at the scaled size. Their order must match the one used in
             // InitTrees, because tree nodes pick icons by index.
             ResourceManager rm = new ResourceManager(typeof(MainFormBase));
-            ImageList imgList3 = new ImageList();
-            imgList3.Images.Add((Image)rm.GetObject("resource20"));
-            imgList3.Images.Add((Image)rm.GetObject("resource1"));
-            imgList3.Images.Add((Image)rm.GetObject("resource"));
-            imgList3.ImageSize = new Size(14 * scale, 14 * scale);
+            ImageList treeImages = new ImageList();
+            treeImages.Images.Add((Image)rm.GetObject("resource20"));
+            treeImages.Images.Add((Image)rm.GetObject("resource1"));
+            treeImages.Images.Add((Image)rm.GetObject("resource"));
+            treeImages.ImageSize = new Size(14 * scale, 14 * scale);
 
             for (int i = 0; i < contentManager.CourseCount; i++)
             {
-                trees[i].ImageList = imgList3;
+                trees[i].ImageList = treeImages;
             }
         }
 
@@ -261,14 +261,14 @@ namespace Rendario.TrainingApps.Common
         private void InitButtons()
         {
             ResourceManager rm = new ResourceManager(typeof(MainFormBase));
-            ImageList imgList1 = new ImageList();
-            imgList1.Images.Add((Image)rm.GetObject("resource5"));
-            imgList1.Images.Add((Image)rm.GetObject("resource6"));
-            imgList1.Images.Add((Image)rm.GetObject("resource7"));
-            imgList1.Images.Add((Image)rm.GetObject("resource8"));
-            imgList1.Images.Add((Image)rm.GetObject("resource11"));
-            imgList1.Images.Add((Image)rm.GetObject("resource12"));
-            imgList1.ImageSize = new Size(21, 17);
+            ImageList buttonImages = new ImageList();
+            buttonImages.Images.Add((Image)rm.GetObject("resource5"));
+            buttonImages.Images.Add((Image)rm.GetObject("resource6"));
+            buttonImages.Images.Add((Image)rm.GetObject("resource7"));
+            buttonImages.Images.Add((Image)rm.GetObject("resource8"));
+            buttonImages.Images.Add((Image)rm.GetObject("resource11"));
+            buttonImages.Images.Add((Image)rm.GetObject("resource12"));
+            buttonImages.ImageSize = new Size(21, 17);
 
             menuButton = new Button();
             cancelButton = new ImageButton();
@@ -287,32 +287,32 @@ namespace Rendario.TrainingApps.Common
 
             cancelButton.Location = new Point(57, this.Manager.Host.Bottom - 47 - 2);
             cancelButton.Size = new Size(25, 22);
-            cancelButton.Image = imgList1.Images[0]; 
+            cancelButton.Image = buttonImages.Images[0]; 
             cancelButton.Click += new EventHandler(cancelButton_Click);
 
             practiceButton.Location = new Point(86, this.Manager.Host.Bottom - 47 - 2);
             practiceButton.Size = new Size(25, 22);
-            practiceButton.Image = imgList1.Images[1];
+            practiceButton.Image = buttonImages.Images[1];
             practiceButton.Click += new EventHandler(practiceButton_Click);
 
             theoryButton.Location = new Point(113, this.Manager.Host.Bottom - 47 - 2);
             theoryButton.Size = new Size(25, 22);
-            theoryButton.Image = imgList1.Images[2];
+            theoryButton.Image = buttonImages.Images[2];
             theoryButton.Click += new EventHandler(theoryButton_Click);
 
             testButton.Location = new Point(140, this.Manager.Host.Bottom - 47 - 2);
             testButton.Size = new Size(25, 22);
-            testButton.Image = imgList1.Images[3];
+            testButton.Image = buttonImages.Images[3];
             testButton.Click += new EventHandler(testButton_Click);
 
             statsButton.Location = new Point(169, this.Manager.Host.Bottom - 47 - 2);
             statsButton.Size = new Size(25, 22);
-            statsButton.Image = imgList1.Images[4];
+            statsButton.Image = buttonImages.Images[4];
             statsButton.Click += new EventHandler(statsButton_Click);
 
             filterButton.Location = new Point(196, this.Manager.Host.Bottom - 47 - 2);
             filterButton.Size = new Size(25, 22);
-            filterButton.Image = imgList1.Images[5];
+            filterButton.Image = buttonImages.Images[5];
             filterButton.Click += new EventHandler(filterButton_Click);
 
             AddControl(menuButton);
@@ -413,11 +413,10 @@ namespace Rendario.TrainingApps.Common
             for (int i = 0; i < contentManager.CourseCount; i++)
             {
                 trees[i].Nodes.Clear();
-                TreeNode replace = contentManager.GetCourse(i).Root;
-                TreeNodeCollection arr = replace.Nodes;
-                foreach (TreeNode element in arr)
+                TreeNode root = contentManager.GetCourse(i).Root;
+                foreach (TreeNode node in root.Nodes)
                 { 
-                    trees[i].Nodes.Add(element);
+                    trees[i].Nodes.Add(node);
                 }
             }
             combo.SelectedIndex = nOldIndex;
@@ -469,11 +468,11 @@ namespace Rendario.TrainingApps.Common
             SetDemo();
 
             ResourceManager rm = new ResourceManager(typeof(MainFormBase));
-            ImageList imgList3 = new ImageList();
-            imgList3.Images.Add((Image)rm.GetObject("resource20"));
-            imgList3.Images.Add((Image)rm.GetObject("resource1"));
-            imgList3.Images.Add((Image)rm.GetObject("resource"));
-            imgList3.ImageSize = new Size(14, 14);
+            ImageList treeImages = new ImageList();
+            treeImages.Images.Add((Image)rm.GetObject("resource20"));
+            treeImages.Images.Add((Image)rm.GetObject("resource1"));
+            treeImages.Images.Add((Image)rm.GetObject("resource"));
+            treeImages.ImageSize = new Size(14, 14);
 
             int nCourseCount = contentManager.CourseCount;
             trees = new TreeViewBonus[nCourseCount];
@@ -538,7 +537,7 @@ namespace Rendario.TrainingApps.Common
                 trees[i] = new TreeViewBonus();
                 trees[i].ShowPlusMinus = false;
                 trees[i].ShowRootLines = false;
-                trees[i].ImageList = imgList3;
+                trees[i].ImageList = treeImages;
                 trees[i].Location = new Point(2, 24);
                 trees[i].Size = new Size(Manager.Host.Width - 4, Manager.Host.Height - 49);
                 trees[i].AfterSelect += new TreeViewEventHandler(tree_AfterSelect);
@@ -546,12 +545,11 @@ namespace Rendario.TrainingApps.Common
                 trees[i].Visible = false;
 
                 // merge the tree
-                TreeNode treeVersion = contentManager.GetCourse(i).Root;
+                TreeNode root = contentManager.GetCourse(i).Root;
                 {
-                    TreeNodeCollection treeOrder = treeVersion.Nodes;
-                    foreach (TreeNode elementOrder in treeOrder)
+                    foreach (TreeNode node in root.Nodes)
                     {
-                        trees[i].Nodes.Add(elementOrder);
+                        trees[i].Nodes.Add(node);
                     }
                     AddControl(trees[i]);
                 }
@@ -721,8 +719,7 @@ namespace Rendario.TrainingApps.Common
             {
                 if (form.DialogResult == DialogResult.OK)
                 {
-                    TestVirtualForm testtForm = form as TestVirtualForm;
-                    taskManager.StartTest(activeTree, testtForm.TestInfo);
+                    taskManager.StartTest(activeTree, testForm.TestInfo);
                     DialogResult = DialogResult.OK;
                     CancelVisible = true;
                     Close();
