@@ -146,7 +146,7 @@ namespace Rendario.TrainingApps.Common
 			{
 				board.LoadBrd(mediaPath + (VirtualForm.Is480x640 ?  "Standard_60_brd.bmp" : "Standard_30_brd.bmp"));
 				board.LoadPcs(mediaPath + (VirtualForm.Is480x640 ?  "Standard_60_pcs.bmp" : "Standard_30_pcs.bmp"));
-				board.Location			= new Point(-1*1,0);
+				board.Location			= new Point(-1,0);
 
 				if (taskManager.TaskMode == TaskMode.Theory)
 				{
@@ -723,11 +723,7 @@ namespace Rendario.TrainingApps.Common
 			board.BlinkEnded		+= new EventHandler(board_BlinkEnded);
 			board.Locked			= true;
 
-			Rectangle screen		= Manager.Host.ClientRectangle;
-
-			int left				= -1;
-			int top					= 0;
-			board.Location			= new Point(left*1,top);
+			board.Location			= new Point(-1,0);
 
 			timeStaticLabel			= new Label();
 			timeStaticLabel.Location= new Point(140,board.Bottom-2);
@@ -787,18 +783,18 @@ namespace Rendario.TrainingApps.Common
 			// scale green move nav image
 			if (VirtualForm.Is480x640)
 			{
-				ImageList il2 = new ImageList();
-				ImageList il3 = new ImageList();
-				il2.Images.Add(smallLeftGreenArrowImage);
-				il2.Images.Add(smallRightGreenArrowImage);
-				il2.ImageSize = new Size(smallLeftGreenArrowImage.Width*2,smallLeftGreenArrowImage.Height*2);
-				il3.Images.Add(largeLeftGreenArrowImage);
-				il3.Images.Add(largeRightGreenArrowImage);
-				il3.ImageSize = new Size(largeLeftGreenArrowImage.Width*2,largeLeftGreenArrowImage.Height*2);
-				smallLeftGreenArrowImage = il2.Images[0];
-				smallRightGreenArrowImage = il2.Images[1];
-				largeLeftGreenArrowImage = il3.Images[0];
-				largeRightGreenArrowImage = il3.Images[1];
+				ImageList smallArrowImages = new ImageList();
+				ImageList largeArrowImages = new ImageList();
+				smallArrowImages.Images.Add(smallLeftGreenArrowImage);
+				smallArrowImages.Images.Add(smallRightGreenArrowImage);
+				smallArrowImages.ImageSize = new Size(smallLeftGreenArrowImage.Width*2,smallLeftGreenArrowImage.Height*2);
+				largeArrowImages.Images.Add(largeLeftGreenArrowImage);
+				largeArrowImages.Images.Add(largeRightGreenArrowImage);
+				largeArrowImages.ImageSize = new Size(largeLeftGreenArrowImage.Width*2,largeLeftGreenArrowImage.Height*2);
+				smallLeftGreenArrowImage = smallArrowImages.Images[0];
+				smallRightGreenArrowImage = smallArrowImages.Images[1];
+				largeLeftGreenArrowImage = largeArrowImages.Images[0];
+				largeRightGreenArrowImage = largeArrowImages.Images[1];
 			}
 
 			// initialize buttons
@@ -1017,8 +1013,7 @@ namespace Rendario.TrainingApps.Common
 					else testType = lm["ERRONEOUS"];
 					msg.Append(lm["TEST_TYPE"] + ":\t" + testType);
 					msg.Append('\n');
-					int score			= (int) (t);
-					msg.Append(lm["SUCCESS2"] + ":\t" + score.ToString() + '%');
+					msg.Append(lm["SUCCESS2"] + ":\t" + t.ToString() + '%');
 					MessageBox.Show(msg.ToString(),lm["TEST_RESULTS"]);
 					Close();
 					return;
@@ -1241,7 +1236,7 @@ namespace Rendario.TrainingApps.Common
 			}
 
 			string str;
-			TreeNode oldTheme		= taskManager.ActiveNode;
+			TreeNode oldNode		= taskManager.ActiveNode;
 			if (sender == prevButton)
 				taskManager.PrevExercise();
 			else
@@ -1251,15 +1246,15 @@ namespace Rendario.TrainingApps.Common
 			if (taskManager.IsFirstExercise()) prevButton.Enabled = false;
 			if (taskManager.IsLastExercise()) nextButton.Enabled = false;
 
-			TreeNode newTheme		= taskManager.ActiveNode;
+			TreeNode newNode		= taskManager.ActiveNode;
 			// Crossing into another theme is announced outside tests.
-			if (taskManager.TaskMode != TaskMode.Test && oldTheme.Parent != newTheme.Parent)
+			if (taskManager.TaskMode != TaskMode.Test && oldNode.Parent != newNode.Parent)
 			{
 				if (sender == prevButton)
 					str = Manager.LocaleManager["PREV_THEME"];
 				else
 					str = Manager.LocaleManager["NEXT_THEME"];
-				MessageBox.Show(newTheme.Parent.Text,str);
+				MessageBox.Show(newNode.Parent.Text,str);
 			}
 
 			Start();
