@@ -68,8 +68,8 @@ namespace Rendario.Controls
 
 		protected override void OnPaint(PaintEventArgs e)
 		{
-			Graphics old = e.Graphics;
-			if (buffer2 != null) old.DrawImage(buffer2, 0,0);
+			Graphics g = e.Graphics;
+			if (buffer2 != null) g.DrawImage(buffer2, 0,0);
 		}
 
 		protected override void OnPaintBackground(PaintEventArgs e)
@@ -207,10 +207,10 @@ namespace Rendario.Controls
 		/// </summary>
 		private void RenderCells()
 		{
-			Graphics old = Graphics.FromImage(buffer2);
-			old.DrawImage(buffer,0,0);
-			DrawCells(old);
-			old.Dispose();
+			Graphics g = Graphics.FromImage(buffer2);
+			g.DrawImage(buffer,0,0);
+			DrawCells(g);
+			g.Dispose();
 		}
 		
 		private void DrawCells(Graphics g)
@@ -240,7 +240,7 @@ namespace Rendario.Controls
 		{
 			// Runs from both loaders; it skips until both bitmaps and the buffer exist.
 			if ((buffer == null) || (brdBitmap == null) || (pcsBitmap == null)) return;
-			Graphics old = Graphics.FromImage(buffer);
+			Graphics g = Graphics.FromImage(buffer);
 			for (int h = 0; h < 2; h ++)
 				for (int v = 0; v < 7; v++)
 				{
@@ -249,7 +249,7 @@ namespace Rendario.Controls
 					
 					// Alternates light and dark cells like a chessboard.
 					int brdInd = (h + v) % 2;
-					old.DrawImage(brdBitmap,x,y,brdRect[brdInd],GraphicsUnit.Pixel);
+					g.DrawImage(brdBitmap,x,y,brdRect[brdInd],GraphicsUnit.Pixel);
 					
 					int imageIndex;
 					// Row 0 shows strip images 0-5 with image 16 in column 0; row 1 shows images
@@ -268,14 +268,14 @@ namespace Rendario.Controls
 						else
 							imageIndex = v + 6;
 					}
-					old.DrawImage(pcsBitmap,
+					g.DrawImage(pcsBitmap,
 						new Rectangle(x, y, pcsSize, pcsSize),
 						pcsRect[imageIndex].Left, pcsRect[imageIndex].Top, pcsSize, pcsSize,
 						GraphicsUnit.Pixel, imgAttr);
 				}
 
-			old.DrawRectangle(blackPen, 0,0,Size.Width - 1, Size.Height - 1);
-			old.Dispose();
+			g.DrawRectangle(blackPen, 0,0,Size.Width - 1, Size.Height - 1);
+			g.Dispose();
 		}
 	}
 }

@@ -335,22 +335,22 @@ namespace Rendario.TrainingApps.Common
 			// SelectedIndexChanged also fires while the combos are cleared and filled, so either
 			// side may still be null.
 			if(diffFromCombo.SelectedItem == null || diffToCombo.SelectedItem == null) return;
-			short diff1 = (short)diffFromCombo.SelectedItem;
-			short diff2 = (short)diffToCombo.SelectedItem;
+			short diffFrom = (short)diffFromCombo.SelectedItem;
+			short diffTo = (short)diffToCombo.SelectedItem;
 			// Clamps From down to To, so From is never above To; setting it fires this handler
 			// again, which then finds nothing to do.
-			if(diff1 > diff2)
-				diffFromCombo.SelectedItem = diff2;
+			if(diffFrom > diffTo)
+				diffFromCombo.SelectedItem = diffTo;
 		}
 
 		private void diffToCombo_SelectedIndexChanged(object sender, EventArgs e)
 		{
 			if(diffFromCombo.SelectedItem == null || diffToCombo.SelectedItem == null) return;
-			short diff1 = (short)diffFromCombo.SelectedItem;
-			short diff2 = (short)diffToCombo.SelectedItem;
+			short diffFrom = (short)diffFromCombo.SelectedItem;
+			short diffTo = (short)diffToCombo.SelectedItem;
 			// Clamps To up to From, the mirror of the From handler.
-			if(diff1 > diff2)
-				diffToCombo.SelectedItem = diff1;
+			if(diffFrom > diffTo)
+				diffToCombo.SelectedItem = diffFrom;
 		}
 
 		private void useFilterBox_CheckStateChanged(object sender, EventArgs e)

@@ -695,7 +695,7 @@ namespace Rendario.TrainingApps.Common
         {
             Utility.LocaleManager lm = Manager.LocaleManager;
             string from = lm["FROM"];
-            string fistTime = lm["NOT_SOLVED"];
+            string notSolved = lm["NOT_SOLVED"];
 
             int exerciseIndex = exerciseCombo.SelectedIndex;
             // exerciseIndices is only assigned in the theme handler. Any path that reaches this
@@ -719,20 +719,19 @@ namespace Rendario.TrainingApps.Common
                 if (status.Score >= 0)
                 {
                     // This is the per-exercise success rate. For example, Score 7 with Total 9
-                    // gives (int)77.7, which is 77%. Time is cast to int seconds before
-                    // formatting.
+                    // gives (int)77.7, which is 77%. Time is in seconds.
                     int exerciseScore = (int)(100.0 * status.Score / status.Total);
                     scoreLabel.Text = status.Score + " " + from + " " + status.Total;
                     exerciseSuccessLabel.Text = exerciseScore + "%";
                     penaltyLabel.Text = status.Penalty.ToString();
-                    timeLabel.Text = Utility.Utils.SecondsToString((int)status.Time);
+                    timeLabel.Text = Utility.Utils.SecondsToString(status.Time);
                 }
                 else
                 {
-                    scoreLabel.Text = fistTime;
-                    exerciseSuccessLabel.Text = fistTime;
-                    penaltyLabel.Text = fistTime;
-                    timeLabel.Text = fistTime;
+                    scoreLabel.Text = notSolved;
+                    exerciseSuccessLabel.Text = notSolved;
+                    penaltyLabel.Text = notSolved;
+                    timeLabel.Text = notSolved;
                 }
             }
         }
