@@ -42,7 +42,7 @@ namespace Rendario.Controls
 					// The board receives the full string first; if it throws, the catch still
 					// resets every field.
 					board.BoardEPD = value;
-					string strEPD = (string)value;
+					string strEPD = value;
 					int pos = 0;
 					int i;
 					// With no space IndexOf gives -1, so pos becomes 0 and the first board

@@ -128,7 +128,7 @@ namespace Rendario.TrainingApps.Common
 		{
 			string userName = userBox.Text;
 			// An empty or null name means nobody has been chosen, and the form stays open.
-			if(((userName == null)) || (userName.Length == 0))
+			if((userName == null) || (userName.Length == 0))
 			{
 				MessageBox.Show(Manager.LocaleManager["SELECT_USER"]);
 				return;

@@ -109,7 +109,6 @@ namespace Rendario.TrainingApps.Common
 
 			Rendario.Chess.Gamer.Move.NullMoveSymbol = "...";
 
-            Config.GetString("BasePath");
 			string dataPath = Config.GetString("DataPath");
 			string mediaPath = Config.GetString("MediaPath");
 
@@ -507,7 +506,6 @@ namespace Rendario.TrainingApps.Common
 
         private void language_Click(object sender, EventArgs e)
         {
-            MenuItem lang = (MenuItem)sender;
             foreach(MenuItem mi in miFileLanguage.MenuItems)
             {
                 // Only the clicked item ends up checked, and only it switches the language.
