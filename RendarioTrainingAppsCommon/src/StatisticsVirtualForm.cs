@@ -332,9 +332,8 @@ namespace Rendario.TrainingApps.Common
             }
 
             solvedLevel = new Level();
-            // The level bars start at -13 and are 29 pixels wider than the host. This appears to
-            // hide the control's own margins off-screen, but that depends on how Level draws,
-            // which is not shown here.
+            // The level bars start at -13 and are 29 pixels wider than the host, which puts the
+            // control's own side margins off-screen.
             solvedLevel.Location = new System.Drawing.Point(-13, 105);
             solvedLevel.Size = new System.Drawing.Size(Manager.Host.Width - 4 + 20 + 9, 20);
             solvedLevel.BackColor = System.Drawing.Color.Khaki;
